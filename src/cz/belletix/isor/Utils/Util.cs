@@ -339,7 +339,7 @@ namespace cz.belletix.isor.Utils
         sScript.AppendLine();
         sScript.AppendLine("</script>");
 
-        aPage.ClientScript.RegisterStartupScript(aPage.GetType(), "CalendarPermanent", sScript.ToString());
+        aPage.ClientScript.RegisterStartupScript(aPage.GetType(), "Calendar", sScript.ToString());
       }
     }
 
@@ -560,7 +560,7 @@ namespace cz.belletix.isor.Utils
     {
       DataTable dtReturn = dtSource.Clone();
       if (dtSource.Rows.Count > 0)
-        for (int i = rowFrom - 1; i < rowTo - 1; i++)
+        for (int i = rowFrom - 1; i < rowTo; i++)
         {
           if (i > dtSource.Rows.Count - 1)
             break;
