@@ -30,7 +30,9 @@ static class Web
 
     public static HttpContext Request(string query = "")
     {
-        CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("cs-CZ");
+        var culture = new CultureInfo("cs-CZ");
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
+        Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
         var context = new HttpContext(new SimpleWorkerRequest("page.aspx", query, new StringWriter()));
         SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", new SessionStateItemCollection(),
             new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
