@@ -32,14 +32,13 @@ namespace Oracle.DataAccess.Client
         public OracleTransaction BeginTransaction() { return new OracleTransaction(Npgsql.BeginTransaction()); }
     }
 
-    public class OracleTransaction : IDisposable
+    public class OracleTransaction
     {
         internal readonly NpgsqlTransaction Npgsql;
 
         internal OracleTransaction(NpgsqlTransaction transaction) { Npgsql = transaction; }
         public void Commit() { Npgsql.Commit(); }
         public void Rollback() { Npgsql.Rollback(); }
-        public void Dispose() { Npgsql.Dispose(); }
     }
 
     public class OracleParameter

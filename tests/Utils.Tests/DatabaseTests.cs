@@ -35,24 +35,24 @@ public class DatabaseTests : IDisposable
 
     public void Dispose() => connection.Dispose();
 
+    OracleCommandEx Command(string sql, IUserIdentity identity, object[] nameValues)
+    {
+        var command = new OracleCommandEx(identity, sql, connection);
+        for (int i = 0; i < nameValues.Length; i += 2)
+            command.Parameters.Add((string)nameValues[i], nameValues[i + 1]);
+        return command;
+    }
+
     int Execute(string sql, IUserIdentity identity = null, params object[] nameValues)
     {
-        using (var command = new OracleCommandEx(identity, sql, connection))
-        {
-            for (int i = 0; i < nameValues.Length; i += 2)
-                command.Parameters.Add((string)nameValues[i], nameValues[i + 1]);
+        using (var command = Command(sql, identity, nameValues))
             return command.ExecuteNonQuery();
-        }
     }
 
     object Scalar(string sql, params object[] nameValues)
     {
-        using (var command = new OracleCommandEx(null, sql, connection))
-        {
-            for (int i = 0; i < nameValues.Length; i += 2)
-                command.Parameters.Add((string)nameValues[i], nameValues[i + 1]);
+        using (var command = Command(sql, null, nameValues))
             return command.ExecuteScalar();
-        }
     }
 
     void SetLogging(int value)

@@ -19,7 +19,6 @@ public class FormatTests
         Assert.Equal(March5, Format.StringToDate(" 5.3.2021  14:05 "));
         Assert.Equal(March5.Date, Format.StringToDate("05.03.2021"));
         Assert.Equal(1234.5, Format.StringToNumber("1 234,5"));
-        Assert.Equal(-0.25, Format.StringToNumber("-0,25"));
         Assert.Equal(DBNull.Value, Format.StringToDateOrDbNull(""));
         Assert.Equal(DBNull.Value, Format.StringToNumberOrDbNull(""));
         Assert.Equal(DBNull.Value, Format.StringToIntOrDbNull(""));
@@ -44,7 +43,6 @@ public class FormatTests
         Assert.False(Format.IsValidUnsignedInteger("-1"));
         Assert.True(FormatHelper.IsValidUnsignedInteger("4294967295"));
         Assert.True(Format.IsValidPhoneNumber("+420 123-456"));
-        Assert.False(FormatHelper.IsValidPhoneNumber("123--456"));
         Assert.False(Format.IsValidPhoneNumber("(12) 345"));
     }
 

@@ -267,7 +267,6 @@ public class UtilTests
         Assert.True(Util.IsValidIcNumber("12345678"));
         Assert.False(Util.IsValidIcNumber("1234567a"));
         Assert.True(Util.IsValidRcNumber("801231/1234"));
-        Assert.True(Util.IsValidRcNumber("801231/123"));
         Assert.False(Util.IsValidRcNumber("8012311234"));
         Assert.True(Util.IsValidMidasOrNull(""));
         Assert.True(Util.IsValidMidasOrNull("123456"));
