@@ -200,6 +200,9 @@ public class UtilTests
         Util.RemoveSessionLoggedUser(application, "s1");
         Assert.False(Util.IsUserLogged(application, 7));
         Assert.True(Util.IsUserLogged(application, 8));
+
+        System.Threading.Tasks.Parallel.For(0, 2000, i => Util.SetSessionLoggedUser(application, "p" + i, 100 + i));
+        Assert.All(Enumerable.Range(100, 2000), id => Assert.True(Util.IsUserLogged(application, id)));
     }
 
     [Fact]
@@ -237,6 +240,9 @@ public class UtilTests
         Assert.Null(Util.ConvertObjectToNullableLong("x"));
         Assert.Equal(1.5m, Util.ConvertToDecimalDef("1.5", 0));
         Assert.Equal(-1m, Util.ConvertToDecimalDef(DBNull.Value, -1));
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        Assert.Equal(1.5m, Util.ConvertToDecimalDef(1.5, 0));
+        Web.Request();
         Assert.Equal(-1, Util.ConvertToIntDef("x", -1));
         Assert.Null(Util.GetNullableLong("x"));
         Assert.Equal(2.5m, Util.GetNullableDecimal("2,5"));

@@ -481,7 +481,7 @@ namespace cz.belletix.isor.Utils
         {
             if ((number != null) && (!Convert.IsDBNull(number)) && (!String.IsNullOrEmpty(number.ToString())))
             {
-                return NumberToString(Convert.ToDouble(number.ToString().Replace('.', ',')), decimalDigits);
+                return NumberToString(Convert.ToDouble(number.ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)), decimalDigits);
             }
             else
                 return String.Empty;

@@ -352,18 +352,18 @@ namespace cz.belletix.isor.Utils
     /// <param name="idUser">Logged users ID.</param>
     public static void SetSessionLoggedUser(HttpApplicationState app, object sessionId, int idUser)
     {
-      Hashtable htb = (Hashtable)app[LoggedUsers];
-
-      if (htb == null)
-        htb = new Hashtable();
-
-      if (htb.ContainsKey(sessionId))
-        htb[sessionId] = idUser;
-      else
-        htb.Add(sessionId, idUser);
-
       lock (app)
       {
+        Hashtable htb = (Hashtable)app[LoggedUsers];
+
+        if (htb == null)
+          htb = new Hashtable();
+
+        if (htb.ContainsKey(sessionId))
+          htb[sessionId] = idUser;
+        else
+          htb.Add(sessionId, idUser);
+
         app[LoggedUsers] = htb;
       }
     }
@@ -376,15 +376,15 @@ namespace cz.belletix.isor.Utils
     /// <param name="sessionId">Session ID.</param>
     public static void RemoveSessionLoggedUser(HttpApplicationState app, object sessionId)
     {
-      Hashtable htb = (Hashtable)app[LoggedUsers];
-
-      if (htb != null)
+      lock (app)
       {
-        if (htb.ContainsKey(sessionId))
-          htb.Remove(sessionId);
+        Hashtable htb = (Hashtable)app[LoggedUsers];
 
-        lock (app)
+        if (htb != null)
         {
+          if (htb.ContainsKey(sessionId))
+            htb.Remove(sessionId);
+
           app[LoggedUsers] = htb;
         }
       }
@@ -1134,7 +1134,7 @@ namespace cz.belletix.isor.Utils
 
       try
       {
-        return Convert.ToDecimal(aNumber.ToString().Replace(".", ","));
+        return Convert.ToDecimal(aNumber.ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
       }
       catch
       {
