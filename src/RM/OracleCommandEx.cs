@@ -4,6 +4,7 @@ using System.Data;
 using Utils.Interfaces;
 using System.Data.Common;
 using System.Web.SessionState;
+using cz.belletix.isor.Utils;
 
 namespace RM
 {
@@ -86,7 +87,7 @@ namespace RM
 
                 for (int i = 0; i < m_cmd.Parameters.Count; i++)
                     cmdDescription += "\t<Parameter Name=\"" +
-                        m_cmd.Parameters[i].ParameterName + "\">" + m_cmd.Parameters[i].Value + "</Parameter>\n";
+                        m_cmd.Parameters[i].ParameterName + "\">" + FormatHelper.SafeStringForXml(Convert.ToString(m_cmd.Parameters[i].Value)) + "</Parameter>\n";
 
                 cmdDescription += "</ExecutedCommand>\n";
 
@@ -125,13 +126,13 @@ namespace RM
                         (m_cmd.Parameters[i].OracleDbType == OracleDbType.Varchar2 && m_cmd.Parameters[i].Size > 500))
                         cmdParams += "ParamTooLong";
                     else
-                        cmdParams += m_cmd.Parameters[i].Value;
+                        cmdParams += FormatHelper.SafeStringForXml(Convert.ToString(m_cmd.Parameters[i].Value));
                     cmdParams += "</ParamValue></Param>";
                 }
                 cmdParams += "</CommandParams>";
 
-                TimeSpan ts = mEndCommand.TimeOfDay.Subtract(mBeginCommand.TimeOfDay);
-                long duration = ts.Minutes * 60000 + ts.Seconds * 1000 + ts.Milliseconds;
+                TimeSpan ts = mEndCommand.Subtract(mBeginCommand);
+                long duration = (long)ts.TotalMilliseconds;
 
                 string callerUrl = System.Web.HttpContext.Current.Request["PgUrl"] != null ? System.Web.HttpContext.Current.Request["PgUrl"].ToString() : string.Empty;
                 string user = userIdentity != null ? userIdentity.ShortName : "notLogged";
@@ -164,6 +165,7 @@ namespace RM
                     cmd.Parameters.Add("aIdLogApp", OracleDbType.Int64, sessionId, ParameterDirection.Input);
                     cmd.ExecuteNonQuery();
                 }
+                catch (Exception) { }
                 finally
                 {
                     if (cmd != null) cmd.Dispose();

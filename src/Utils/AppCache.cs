@@ -38,7 +38,7 @@ namespace Utils {
                 }
                 return (T)cachedData;
             } 
-            catch (System.NullReferenceException) {
+            catch (System.NullReferenceException) when (HttpContext.Current == null) {
                 // Reached when HttpContext.Current is null, as outside a request; the value is
                 // then built on every call and never cached.
                 return acquire();
@@ -62,7 +62,7 @@ namespace Utils {
                 }
                 return (T)cachedData;
             }
-            catch (System.NullReferenceException) {
+            catch (System.NullReferenceException) when (HttpContext.Current == null) {
                 return acquire();
             }
         }

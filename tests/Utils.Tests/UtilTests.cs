@@ -222,7 +222,7 @@ public class UtilTests
         Assert.Equal("ab...", Util.CutString("abcdefgh", 5));
         Assert.Equal("abc~", Util.CutString("abcdef", 3, "~"));
         Assert.Equal("ab", Util.Substring("abcdef", 2));
-        Assert.Equal("abcdefg ...", Util.TextToTab("abcdefghijkl", 10));
+        Assert.Equal("abcdef ...", Util.TextToTab("abcdefghijkl", 10));
         Assert.Equal("short", Util.TextToTab("short"));
         Assert.Equal("abc|def|g hi", Util.ParseLongString("abcdefg hi", ' ', '|', 2));
         Assert.Equal("Prilis zlutoucky kun", Util.RemoveDiacritics("Příliš žluťoučký kůň"));

@@ -386,11 +386,11 @@ namespace cz.belletix.isor.Utils
         {
             // Decodes the five entities SafeStringForXml writes, so
             // RightInnerXml(SafeStringForXml("a<b")) returns "a<b".
-            aInnerXml = aInnerXml.Replace("&amp;", "&");
             aInnerXml = aInnerXml.Replace("&lt;", "<");
             aInnerXml = aInnerXml.Replace("&gt;", ">");
             aInnerXml = aInnerXml.Replace("&apos;", "'");
             aInnerXml = aInnerXml.Replace("&quot;", "\"");
+            aInnerXml = aInnerXml.Replace("&amp;", "&");
 
             return aInnerXml;
         }

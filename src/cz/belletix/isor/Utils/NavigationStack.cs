@@ -330,7 +330,7 @@ namespace cz.belletix.isor.Utils
             string retVal = null;
             string vParam = aParamName + "=" + aParams[aParamName].ToString();
             while (m_stack.Count > 0 && ((UrlInfo)(m_stack.Peek())).PgUrl == aCurrentPgUrl
-                && ((UrlInfo)(m_stack.Peek())).FullUrl.IndexOf(vParam) > -1)
+                && (((UrlInfo)(m_stack.Peek())).FullUrl.Replace('?', '&') + "&").IndexOf("&" + vParam + "&") > -1)
             {
                 m_stack.Pop();
             }

@@ -484,8 +484,9 @@ namespace cz.belletix.isor.Utils
     public static string GetServerUrl(bool aWithApp)
     {
       int port = Convert.ToInt32(HttpContext.Current.Request.ServerVariables["SERVER_PORT"]);
-      string ret = "http://" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"];
-      if (port != 80)
+      bool secure = HttpContext.Current.Request.IsSecureConnection;
+      string ret = (secure ? "https://" : "http://") + HttpContext.Current.Request.ServerVariables["SERVER_NAME"];
+      if (port != (secure ? 443 : 80))
         ret = ret + ":" + port.ToString();
       if (aWithApp)
         ret += HttpContext.Current.Request.ApplicationPath;
@@ -1456,8 +1457,8 @@ namespace cz.belletix.isor.Utils
     /// <returns>Upraveny textem delky max. 23 znaků.</returns>
     public static string TextToTab(string fullText, int limit=23)
     {
-      return fullText.Length < limit ? fullText : 
-              fullText.Remove(limit - 3) + " ...";
+      return fullText.Length <= limit ? fullText : 
+              fullText.Remove(limit - 4) + " ...";
     }
 
 
