@@ -92,13 +92,12 @@ public class FormatTests
         Assert.Equal("1 234,6", Format.NumberToString((object)"1234.56", 1));
         Assert.Equal("-0,50", Format.NumberToString((object)-0.5));
         Assert.Equal("", Format.NumberToString((object)DBNull.Value));
-        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-        Assert.Equal("1 234,5", Format.NumberToString((object)1234.5, 1));
-        Web.Request();
         Assert.Equal(9.76m, Format.DateToDecimalTime(new DateTime(2021, 1, 1, 9, 45, 36)));
         Assert.Equal(0, Format.ConvertToDoubleOrZero("x"));
         Assert.Equal(2.5f, Format.SafeParse("2,5", 0));
         Assert.Equal(1f, FormatHelper.SafeParse("x", 1));
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        Assert.Equal("1 234,5", Format.NumberToString((object)1234.5, 1));
     }
 
     [Fact]

@@ -240,9 +240,6 @@ public class UtilTests
         Assert.Null(Util.ConvertObjectToNullableLong("x"));
         Assert.Equal(1.5m, Util.ConvertToDecimalDef("1.5", 0));
         Assert.Equal(-1m, Util.ConvertToDecimalDef(DBNull.Value, -1));
-        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-        Assert.Equal(1.5m, Util.ConvertToDecimalDef(1.5, 0));
-        Web.Request();
         Assert.Equal(-1, Util.ConvertToIntDef("x", -1));
         Assert.Null(Util.GetNullableLong("x"));
         Assert.Equal(2.5m, Util.GetNullableDecimal("2,5"));
@@ -254,6 +251,8 @@ public class UtilTests
         Assert.True(Util.IsNullOrDBNull(null));
         Assert.True(Util.IsValid(DateTime.Now.AddDays(-1), Util.MaxDate));
         Assert.False(Util.IsValid(Util.MaxDate, Util.MaxDate));
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        Assert.Equal(1.5m, Util.ConvertToDecimalDef(1.5, 0));
     }
 
     [Fact]
