@@ -10,7 +10,7 @@ public class Item
 }
 
 /// <summary>
-/// Jobs 4 and 5: XML serialization and the web cache.
+/// XML serialization and the web cache.
 /// </summary>
 public class CacheTests
 {

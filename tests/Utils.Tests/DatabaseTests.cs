@@ -12,7 +12,7 @@ using Utils.Interfaces;
 using Xunit;
 
 /// <summary>
-/// Jobs 6 to 8 on the PostgreSQL database of App.config: cached queries through DBLib, Oracle
+/// On the PostgreSQL database of App.config: cached queries through DBLib, Oracle
 /// queries into a DataSet, and the audit and call log of OracleCommandEx.
 /// </summary>
 public class DatabaseTests : IDisposable

@@ -5,7 +5,7 @@ using Oracle.DataAccess.Types;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 3: user input by type code, the application's display layout, and report text.
+/// User input by type code, the application's display layout, and report text.
 /// </summary>
 public class FormatTests
 {

@@ -3,7 +3,7 @@ using cz.belletix.isor.Utils;
 using Xunit;
 
 /// <summary>
-/// Jobs 9 to 11: the navigation stack and the dialog history in the session, and URL parameters.
+/// The navigation stack and the dialog history in the session, and URL parameters.
 /// </summary>
 public class NavigationTests
 {

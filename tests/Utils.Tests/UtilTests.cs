@@ -10,7 +10,7 @@ using cz.belletix.isor.Utils;
 using Xunit;
 
 /// <summary>
-/// Jobs 12 to 20: the request, client script, list and grid controls, resources, logged users,
+/// The request, client script, list and grid controls, resources, logged users,
 /// settings, string and ID helpers, Czech identifiers and temporary files.
 /// </summary>
 public class UtilTests
