@@ -10,11 +10,11 @@ namespace Utils {
 		/// </summary>
 		/// <param name="data">the data to serialize.</param>
 		public static string SerializeToXml(object data) {
-            XmlSerializer xmlXmlSerializer = new XmlSerializer(data.GetType());
+            XmlSerializer xmlSerializer = new XmlSerializer(data.GetType());
 
 			using (StringWriter stringWriter = new StringWriter()) {
 				using (XmlWriter xmlWriter = XmlWriter.Create(stringWriter)) {
-					xmlXmlSerializer.Serialize(xmlWriter, data);
+					xmlSerializer.Serialize(xmlWriter, data);
 					return stringWriter.ToString();
 				}
 			}

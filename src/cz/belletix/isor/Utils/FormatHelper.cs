@@ -214,15 +214,15 @@ namespace cz.belletix.isor.Utils
 				{null ,"CM", "XC", "IX" }
 			};
             var sb = new StringBuilder(15);
-            for (var i1 = 0; i1 < 4; i1++)
+            for (var place = 0; place < 4; place++)
             {
-                int i2 = Convert.ToInt32(Math.Pow(10, 3 - i1));
+                int placeValue = Convert.ToInt32(Math.Pow(10, 3 - place));
                 // Takes one decimal place per pass: 1994 yields M, CM, XC and IV, giving
                 // "MCMXCIV". A zero digit appends nothing, and val 0 returns an empty string.
-                int i3 = val / i2;
-                val -= i3 * i2;
-                if (i3 > 0)
-                    sb.Append(romanNumeralTable[i3 - 1, i1]);
+                int digit = val / placeValue;
+                val -= digit * placeValue;
+                if (digit > 0)
+                    sb.Append(romanNumeralTable[digit - 1, place]);
             }
             return sb.ToString();
         }
@@ -237,12 +237,12 @@ namespace cz.belletix.isor.Utils
                             "m", "n", "o", "p", "q", "r", "s", "t", "u", "v", "w", "x", 
                             "y", "z" };
             StringBuilder sb = new StringBuilder(15);
-            int i1;
+            int letterIndex;
             // Cycles through the alphabet and repeats the letter once more for each full cycle: 1
             // gives "a", 26 "z", 27 "aa", 28 "bb" and 53 "aaa". val must be at least 1.
-            int i2 = Math.DivRem(val - 1, alpha.Length, out i1);
-            for (var i = 0; i <= i2; i++)
-                sb.Append(alpha[i1]);
+            int repeats = Math.DivRem(val - 1, alpha.Length, out letterIndex);
+            for (var i = 0; i <= repeats; i++)
+                sb.Append(alpha[letterIndex]);
             return sb.ToString();
         }
 

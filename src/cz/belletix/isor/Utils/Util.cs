@@ -1034,7 +1034,7 @@ namespace cz.belletix.isor.Utils
       string actFullPgUrl = PgUrl + '?' + context.Request.ServerVariables["QUERY_STRING"];
 
       string pgId = (string)context.Session[History.KEY_PAGEID];
-      string pgXXUrl = (string)context.Session[History.KEY_PAGENAME];
+      string pgFrUrl = (string)context.Session[History.KEY_PAGENAME];
       string fullPgFrUrl = (string)context.Session[History.KEY_FULLURL];
 
       if (pgId != null && pgId != string.Empty)
@@ -1049,15 +1049,15 @@ namespace cz.belletix.isor.Utils
           Uri refererUri = HttpContext.Current.Request.UrlReferrer;
           if (refererUri != null)
           {
-            if (pgXXUrl == null) prevPgUrl = refererUri.PathAndQuery;
-            else if (HttpContext.Current.Server.UrlDecode(prevPgUrl).IndexOf(pgXXUrl) == -1) prevPgUrl = refererUri.PathAndQuery;
+            if (pgFrUrl == null) prevPgUrl = refererUri.PathAndQuery;
+            else if (HttpContext.Current.Server.UrlDecode(prevPgUrl).IndexOf(pgFrUrl) == -1) prevPgUrl = refererUri.PathAndQuery;
           }
         }
         else
         {
           NavigationStack ns = NavigationStack.GetNS();
 
-          if (!ns.IsEmpty && ns.GetTopPgUrl() == pgXXUrl)
+          if (!ns.IsEmpty && ns.GetTopPgUrl() == pgFrUrl)
             prevPgUrl = ns.GetTopFullUrl();
           else
             prevPgUrl = fullPgFrUrl;
