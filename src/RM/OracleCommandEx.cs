@@ -104,7 +104,7 @@ namespace RM
                     cmd.Parameters.Add("aUser", OracleDbType.Varchar2, userIdentity.ShortName, ParameterDirection.Input);
                     cmd.ExecuteNonQuery();
                 }
-                catch (Exception e) { e = e; }
+                catch (Exception) { }
                 finally
                 {
                     if (cmd != null)
@@ -134,7 +134,7 @@ namespace RM
                 TimeSpan ts = mEndCommand.Subtract(mBeginCommand);
                 long duration = (long)ts.TotalMilliseconds;
 
-                string callerUrl = System.Web.HttpContext.Current.Request["PgUrl"] != null ? System.Web.HttpContext.Current.Request["PgUrl"].ToString() : string.Empty;
+                string callerUrl = System.Web.HttpContext.Current.Request[AppUrlParameters.PgUrlIdent] != null ? System.Web.HttpContext.Current.Request[AppUrlParameters.PgUrlIdent].ToString() : string.Empty;
                 string user = userIdentity != null ? userIdentity.ShortName : "notLogged";
                 int idUser = userIdentity != null ? userIdentity.IdUser : 0;
                 object sessionId = null;

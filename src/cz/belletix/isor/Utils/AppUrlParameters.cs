@@ -58,7 +58,7 @@ namespace cz.belletix.isor.Utils {
 		public void AddParameter(string parName, string parValue) {
 			if (!string.IsNullOrEmpty(parValue)) {
 				Add(parName, parValue);
-			};
+			}
 		}
 		/// <summary>
 		/// Kód záložky v drzáku záložek

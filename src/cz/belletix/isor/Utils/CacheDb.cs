@@ -48,10 +48,8 @@ namespace cz.belletix.isor.Utils
         public static DataTable SelectData(cz.belletix.db.DBLib DB, string selectString,
                                            cz.belletix.db.ParameterCollection paramColl)
         {
-            DataTable dataTable = new DataTable();
             // The two-argument GetData passes null here for paramColl.
-            dataTable = DB.GetDataTable(selectString, paramColl);
-            return dataTable;
+            return DB.GetDataTable(selectString, paramColl);
         }
 
         public DataTable GetData(cz.belletix.db.DBLib DB, string selectString)

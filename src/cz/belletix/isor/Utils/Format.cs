@@ -299,7 +299,7 @@ namespace cz.belletix.isor.Utils
             DateTime date = DateTime.MinValue;
             // Dispatches on the full name of the runtime type; types that are not listed go to the
             // default branch. A null oDate throws NullReferenceException on GetType.
-            switch (string.Intern(oDate.GetType().FullName))
+            switch (oDate.GetType().FullName)
             {
                 case "System.String":
                     string stDate = (string)oDate;

@@ -89,7 +89,7 @@ namespace cz.belletix.isor.Utils
 
             // Returns fractional hours: 9:30:00 gives 9.5, and 9:45:36 gives 9 + 0.75 + 0.01 =
             // 9.76. Milliseconds are ignored.
-            return time.Hours + date.TimeOfDay.Minutes / 60m + date.TimeOfDay.Seconds / 3600m;
+            return time.Hours + time.Minutes / 60m + time.Seconds / 3600m;
 
         }
 
@@ -363,7 +363,7 @@ namespace cz.belletix.isor.Utils
             {
                 // Uses the current culture, so whether "1,5" or "1.5" parses depends on it; any
                 // exception returns def.
-                return float.Parse((toParse).ToString());
+                return float.Parse(toParse.ToString());
             }
             catch { }
             return def;

@@ -285,7 +285,7 @@ namespace cz.belletix.isor.Utils
         /// <param name="stCurrentPgUrl">Aktualni URL-adresa stranky</param>
         public string PopUrlFullUrl(string stCurrentPgUrl)
         {
-            return PopUrlFullUrl(stCurrentPgUrl, (string)null);
+            return PopUrlFullUrl(stCurrentPgUrl, null);
         }
 
         /// <summary>

@@ -1193,7 +1193,7 @@ namespace cz.belletix.isor.Utils
       {
         double newValue = Convert.ToDouble(sValue);
         double modulo = Math.Ceiling(newValue);
-        return modulo == newValue ? true : false;
+        return modulo == newValue;
       }
       catch
       {
