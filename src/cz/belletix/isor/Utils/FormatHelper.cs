@@ -263,7 +263,7 @@ namespace cz.belletix.isor.Utils
 
         /// <summary>
         /// Nahrazuje v poskytnutém textu uvozovky anglické za české. Metoda je naivní a předpokládá, že
-        /// počočet uvozovek v textu je sudý. V opačném případě bude nahrazena jen poslední uvozovka
+        /// počet uvozovek v textu je sudý. V opačném případě bude nahrazena jen poslední uvozovka
         /// </summary>
         /// <param name="text">Text, ve kterém se formátuje</param>
         public static string FormatQuotesToCZ(string text)
@@ -301,7 +301,7 @@ namespace cz.belletix.isor.Utils
 
         /// <summary>
         /// Nahrazuje v textu HTML entity mezer (&nbsp, &#32, &amp;#32, &00032) tak, aby se nezalamoval text v tabulce.
-        /// Metoda naivně předpokl{dá, že je řetězec zakončen mezerou za zkratkou, ne před ní
+        /// Metoda naivně předpokládá, že je řetězec zakončen mezerou za zkratkou, ne před ní
         /// </summary>
         /// <param name="text">Text, ve kterém se formátuje</param>
         /// <param name="notAtLineEnd">Zkratky nesmějí být na konci řádku</param>

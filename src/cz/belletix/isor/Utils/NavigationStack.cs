@@ -387,7 +387,7 @@ namespace cz.belletix.isor.Utils
         /// <summary>
         /// Vyhleda ve vsech zaznamech v zasobniku adresu a odriza vsechna nadrazena URL-zaznamy.
         /// </summary>
-        /// <param name="stPgUrl">Adresa stránky k vyhledání bez URL parametrù.</param>
+        /// <param name="stPgUrl">Adresa stránky k vyhledání bez URL parametrů.</param>
         /// <param name="bKeepOnTop">True: Po vyjmuti nalezeneho URL z vrcholu bude URL-adresa v zásobníku vrácena na místo v zásobníku; false: vyjme takové URL</param>
         /// <returns>Provede se "pop", tj. je vyjmuta URL-adresa nejvyšší na zásobníku pokud je adresa, o které je položen argument stPgUrl. Jinak vraci null.</returns>
         private string FindUrlAndCutRest(string stPgUrl, bool bKeepOnTop)

@@ -554,8 +554,8 @@ namespace cz.belletix.isor.Utils
     ///  Retourne le sous ensemble d'un DataTable sous forme d'un DataTable
     /// </summary>
     /// <param name="dtSource">Le datatable initiale</param>
-    /// <param name="rowFrom">Premier element Ã  copier</param>
-    /// <param name="rowTo">dernier element Ã  copier</param>
+    /// <param name="rowFrom">Premier element à copier</param>
+    /// <param name="rowTo">dernier element à copier</param>
     /// <returns></returns>
     public static DataTable SelectFromDataTable(DataTable dtSource, int rowFrom, int rowTo)
     {
@@ -854,7 +854,7 @@ namespace cz.belletix.isor.Utils
 
 
     /// <summary>
-    /// Vypouští vyjímky a převádí neznámping objekt na long?
+    /// Vypouští vyjímky a převádí neznámý objekt na long?
     /// </summary>
     /// <param name="hodnota">Objekt reprezentující znak  číslo.</param>
     /// <returns>null neni-li objekt převoditelný na long</returns>
@@ -872,7 +872,7 @@ namespace cz.belletix.isor.Utils
 
 
     /// <summary>
-    /// Vypouští vyjímky a převádí neznámping objekt na decimal?
+    /// Vypouští vyjímky a převádí neznámý objekt na decimal?
     /// </summary>
     /// <param name="hodnota"> Objekt reprezentující znak  celé nebo desetinné číslo.</param>
     /// <returns>null neni-li objekt převoditelný na decimal</returns>
@@ -890,7 +890,7 @@ namespace cz.belletix.isor.Utils
 
 
     /// <summary>
-    /// Vypouští vyjímky a převádí neznámping objekt na DateTime?
+    /// Vypouští vyjímky a převádí neznámý objekt na DateTime?
     /// </summary>
     /// <param name="hodnota"> Objekt reprezentující datum.</param>
     /// <returns>null neni-li objekt převoditelný na DateTime</returns>
